@@ -39,6 +39,7 @@ public class BottomTrigger : MonoBehaviour {
 
         _ball.transform.position = new Vector3(0,0,0); //reset ball
         _ball.rigidbody.velocity = new Vector3(0,0,0); //reset velocity
+        _ball.GetComponent<Ball>().paddleHitTime = Time.timeSinceLevelLoad; //keep the ball still while it waits
         Debug.Log(_ball.rigidbody.velocity);
         yield return new WaitForSeconds(1); //wait one second
         _ball.rigidbody.AddRelativeForce(new Vector3(0,-5,0)); //launch ball
