@@ -123,7 +123,7 @@ namespace UnityEngine {
                 if (body == null) continue;
                 for (int i = 0; i < 3; i++) o.transform.position[i] += body.velocity[i] * Time.step;
                 foreach (var other in all) {
-                    if (other == o || !Overlaps(o, other) || Box(other).isTrigger || !GameObject.scene.Contains(o)) continue;
+                    if (other == o || !Overlaps(o, other) || Box(other).isTrigger) continue;
                     int axis = Overlap(o, other, 0) < Overlap(o, other, 1) ? 0 : 1;
                     float side = o.transform.position[axis] < other.transform.position[axis] ? -1 : 1;
                     o.transform.position[axis] += side * Overlap(o, other, axis);
