@@ -177,13 +177,13 @@ public class Block : MonoBehaviour {
             }
 
             // Recounted after removal, because the cleared group may have taken the last block of
-            // a colour.
+            // a colour. Removed blocks stay in the scene until the frame ends, so they are skipped.
             redBlocksExist = false;
             blueBlocksExist = false;
             foreach(GameObject block in GameObject.FindGameObjectsWithTag("block")){
-                if (block.GetComponent<Block>().blockType == BlockType.Red)
+                if (block.GetComponent<Block>().blockType == BlockType.Red && !block.GetComponent<Block>().destroy)
                     redBlocksExist = true;
-                if (block.GetComponent<Block>().blockType == BlockType.Blue)
+                if (block.GetComponent<Block>().blockType == BlockType.Blue && !block.GetComponent<Block>().destroy)
                     blueBlocksExist = true;
             }
 

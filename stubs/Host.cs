@@ -15,6 +15,7 @@ namespace UnityEngine {
         public static Dictionary<string, Action> levels = new Dictionary<string, Action>();
         public static string loadedLevelName;
         static string next;
+        internal static List<GameObject> destroyed = new List<GameObject>();
         static List<(MonoBehaviour owner, IEnumerator routine, float due)> routines = new List<(MonoBehaviour, IEnumerator, float)>();
 
         /// <summary>
@@ -26,7 +27,7 @@ namespace UnityEngine {
 
         /// <summary>
         /// One frame of 0.02 s of game time: Start where it is due, FixedUpdate, the physics step,
-        /// Update, the coroutines that are due, then a pending level load.
+        /// Update, the coroutines that are due, then the objects destroyed and a pending level load.
         /// </summary>
         public static void Frame() {
             foreach (var behaviour in Behaviours()) {
@@ -44,6 +45,8 @@ namespace UnityEngine {
             }
             Time.timeSinceLevelLoad += Time.step;
             Input.keys.Clear();
+            GameObject.scene.RemoveAll(destroyed.Contains);
+            destroyed.Clear();
             if (next == null) return;
             GameObject.scene.Clear();
             routines.Clear();

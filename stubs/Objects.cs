@@ -7,10 +7,11 @@ namespace UnityEngine {
         public string name;
 
         /// <summary>
-        /// Takes the object out of the scene at once; the host runs no more of its coroutines.
+        /// Takes the object out of the scene at the end of the frame; the host then runs no more of
+        /// its coroutines.
         /// </summary>
         public static void Destroy(Object obj) {
-            GameObject.scene.Remove(obj as GameObject);
+            Application.destroyed.Add(obj as GameObject);
         }
 
         /// <summary>

@@ -141,6 +141,7 @@ public class JobTests {
     public void BallKeepsTheOnlyColourLeft(BlockType colour, float x) {
         Play();
         foreach (var block in Blocks.Where(b => b.GetComponent<Block>().blockType != colour)) Object.Destroy(block);
+        Application.Frame();
         Strike(BlockAt(x, 2), Below, colour);
         Assert.Equal(colour, Ball.ballColor);
         Assert.Equal("block" + colour + " mat", BallObject.renderer.material.name);
@@ -150,6 +151,7 @@ public class JobTests {
     public void ClearingTheLastBlocksWinsWithTheScoreSaved() {
         Play();
         foreach (var block in Blocks.Where(b => b != BlockAt(0, 2))) Object.Destroy(block);
+        Application.Frame();
         Strike(BlockAt(0, 2), Below, BlockType.Red);
         Run(.5f);
         Strike(BlockAt(0, 1.6f), Below, BlockType.Red);
